@@ -210,6 +210,7 @@ namespace Privonex.Startup.BLL
                 {
                     if (mShow == false && mUpdateComplate == false)
                     {
+                        mShow = true;
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             mControl.ShowDialog();
