@@ -30,9 +30,10 @@ namespace Privonex.Startup.Common.HttpRequest
                         _Evt.ReadedBytes += _Evt.Offset;
                         aHandler?.Invoke(_Evt);
                     }
-                    _Evt.State = aParament.IsCancle ? ERequestState.Cancel : ERequestState.Success;
+                    bool _Cancel = aParament.IsCancle;
+                    _Evt.State = _Cancel ? ERequestState.Cancel : ERequestState.Success;
                     aHandler?.Invoke(_Evt);
-                    aResult.State = aParament.IsCancle ? EWebStatus.RequestCanceled : EWebStatus.Success;
+                    aResult.State = _Cancel ? EWebStatus.RequestCanceled : EWebStatus.Success;
                 }
             });
         }
