@@ -104,6 +104,10 @@ namespace Privonex.Startup.BLL
                 MyLog.Log("下载服务器更新文件 并保存到本地失败：", ex);
                 return false;
             }
+            finally
+            {
+                try { this.mFileStream?.Close(); } catch (Exception ex) { MyLog.Log("Close File", ex); }
+            }
         }
 
         /// <summary>
@@ -149,6 +153,7 @@ namespace Privonex.Startup.BLL
             catch (Exception ex)
             {
                 MyLog.Log("DownFileProgress：", ex);
+                throw;
             }
         }
         #endregion

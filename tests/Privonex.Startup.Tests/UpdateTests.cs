@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Xunit;
@@ -107,6 +108,25 @@ namespace Privonex.Startup.Tests
             Assert.True(new BDownload(new UpdateModel { LocalConfig = StartupConfig.SelfConfig, UpdateConfig = GetConfig(StartupConfig.SelfConfig.UpdateTag) }, null).Download());
             Assert.True(File.Exists(Path.Combine(StartupConfig.DownloadFolder, StartupConfig.SelfConfig.UpdateTag)));
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "self.txt")));
+        }
+
+        [Fact]
+        public void Download_FailsAndReleasesFileWhenDiskIsFull()
+        {
+            //下载文件指向 /dev/full，写入时报磁盘已满
+            mServer.AddPackage(StartupConfig.SelfConfig.UpdateTag, "8.0.0.0", Enumerable.Range(0, 200).Select(i => i + ".txt").ToArray());
+            string _Path = Path.Combine(StartupConfig.DownloadFolder, StartupConfig.SelfConfig.UpdateTag);
+            Directory.CreateDirectory(StartupConfig.DownloadFolder);
+            File.Delete(_Path);
+            File.CreateSymbolicLink(_Path, "/dev/full");
+            try
+            {
+                Res_Config _Config = new Res_Config { vc = "8.0.0.0", uup = StartupConfig.ServerUrl + StartupConfig.SelfConfig.UpdateTag + "/8.0.0.0.zip" };
+
+                Assert.False(new BDownload(new UpdateModel { LocalConfig = StartupConfig.SelfConfig, UpdateConfig = _Config }, null).Download());
+                File.Open(_Path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
+            finally { File.Delete(_Path); }
         }
     }
 }
