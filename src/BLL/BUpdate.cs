@@ -127,8 +127,8 @@ namespace Privonex.Startup.BLL
                             mControl.TextBlock_Content.Text = $"升级{_UpdateItem.LocalConfig.DescName}...{"1%"}";
                         }));
                         //下载文件
-                        BDownload _Aria2HttpService = new BDownload(_UpdateItem, DownloadCallback);
-                        if (_Aria2HttpService.Download())
+                        BDownload _Download = new BDownload(_UpdateItem, DownloadCallback);
+                        if (_Download.Download())
                         {
                             mConfigModel.ItemList.Find(c => c.UpdateTag == _UpdateItem.LocalConfig.UpdateTag).Version = _UpdateItem.UpdateConfig.vc;
                         }
